@@ -35,14 +35,14 @@ public class StudyItem : MonoBehaviour {
     {
         flagObject.SetActive(false);
         int compeletLevel = PlayerPrefs.GetInt(studyId.ToString(), 1);
-        int maxLevel = CsvDoubleKeyManager.CfgConfig.GetDataByType<EffectProp>(studyId).Count;
+        int maxLevel = CsvDoubleKeyManager.Instance.GetDataByType<EffectProp>(studyId).Count;
         if (compeletLevel >= maxLevel)
         {
             return;
         }
-        EffectProp prop = CsvDoubleKeyManager.CfgConfig.GetData<EffectProp>(studyId, compeletLevel);
+        EffectProp prop = CsvDoubleKeyManager.Instance.GetData<EffectProp>(studyId, compeletLevel);
         float ratio = 0.0f;
-        string[] priRankArr = prop.PriRank.Split(';');
+        string[] priRankArr = prop.bylearned.Split(';');
         for (int j = 0, k = priRankArr.Length; j < k; j += 2)
         {
             int dataAllLv = int.Parse(priRankArr[j + 1]);

@@ -32,7 +32,7 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
     {
         base.InitWindowOnAwake();
         InitWindowData();
-        asb = WindowID.WindowID_DiamondExchange;
+        windowID = WindowID.WindowID_DiamondExchange;
         StuffGo = GameUtility.FindDeepChild(this.gameObject, "Center").gameObject;
 
         Close = GameUtility.FindDeepChild(this.gameObject, "Center/Btns/Close").gameObject;
@@ -51,7 +51,7 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
 
         UIEventListener.Get(Close).onClick = (refGO) =>
         {
-            UIManager.GetInstance().HideWindow(asb);
+            UIManager.GetInstance().HideWindow(windowID);
         };
     }
 
@@ -112,20 +112,20 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
     public override void InitWindowData()
     {
         base.InitWindowData();
-        windowData.type = UIWindowType.PopUp;
-        windowData.showMode = UIWindowShowMode.DoNothing;
-        windowData.colliderMode = UIWindowColliderMode.WithBg;
+        windowData.m_UIWindowType = UIWindowType.PopUp;
+        windowData.m_UIWindowShowMode = UIWindowShowMode.DoNothing;
+        windowData.m_UIWindowColliderMode = UIWindowColliderMode.WithBg;
     }
     /// <summary>
-    /// isAnimating stays true until the scale tween finishes forward.
+    /// bIsAniming stays true until the scale tween finishes forward.
     /// </summary>
     public override void ShowWindow(object context = null)
     {
         NGUITools.SetActive(this.gameObject, true);
-        isAnimating = true;
+        bIsAniming = true;
         EnterAnimation(new EventDelegate.Callback(() =>
         {
-            isAnimating = false;
+            bIsAniming = false;
         }));
     }
     public override void HideWindow(Action hideCallback)
@@ -133,10 +133,10 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
         // The callback is captured so it runs only after the reverse tween ends and the window is
         // hidden.
         Action saveCallback = hideCallback;
-        isAnimating = true;
+        bIsAniming = true;
         QuitAnimation(new EventDelegate.Callback(() =>
         {
-            isAnimating = false;
+            bIsAniming = false;
             NGUITools.SetActive(this.gameObject, false);
 
             if (saveCallback != null)

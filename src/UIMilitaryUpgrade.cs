@@ -51,7 +51,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
 		base.InitWindowOnAwake ();
 
 		InitWindowData();
-		asb = WindowID.WindowID_MilitaryUpgrade;
+		windowID = WindowID.WindowID_MilitaryUpgrade;
         RegisterReturnLogic(RetrunPreLogic);
         mUpgradeItems = new List<GameObject>();//记录所有升级的对象
 
@@ -142,9 +142,9 @@ public class UIMilitaryUpgrade : UIBaseWindow
 	{
 		base.InitWindowData ();
 
-		windowData.showMode = UIWindowShowMode.HideOther;
-		windowData.type = UIWindowType.Normal;
-		windowData.colliderMode = UIWindowColliderMode.None;
+		windowData.m_UIWindowShowMode = UIWindowShowMode.HideOther;
+		windowData.m_UIWindowType = UIWindowType.Normal;
+		windowData.m_UIWindowColliderMode = UIWindowColliderMode.None;
 	}
 
    
@@ -217,8 +217,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         List<string> countIcon = new List<string>();
         float together = 0;
 
-        // together ends up as the shortfall ratio of the last shortfall checked; when gold is
-        // short it overwrites the material ratio instead of adding to it.
+        // together adds up the shortfall ratios of material and gold.
         if (stuffHave < needStuff)
         {
             int tmp = needStuff - stuffHave;
@@ -231,7 +230,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         if (C_gold < Goldunit)
         {
             int tmp = Goldunit - C_gold;
-            together = (float)tmp / (float)Goldunit;
+            together += (float)tmp / (float)Goldunit;
             count.Add(tmp);
             countIcon.Add(ConstantFun.GetItemIcon(50001));
         }

@@ -179,7 +179,7 @@ public class UIShop : UIBaseWindow, IWindowAnimation
                     bl.SetClickListener(ItemClick, count++);
                     giftItemList.Add(giftGo);
                     ShopItem2 item = giftGo.GetComponent<ShopItem2>();
-                    Dictionary<int, FirstRechargeConfig> dic = CsvDoubleKeyManager.CfgConfig.GetDataByType<FirstRechargeConfig>(int.Parse(prArr[i*2]));
+                    Dictionary<int, FirstRechargeConfig> dic = CsvDoubleKeyManager.Instance.GetDataByType<FirstRechargeConfig>(int.Parse(prArr[i*2]));
                     foreach (var v in dic)
                     {
                         var icon = NGUITools.AddChild(item.giftGrid.gameObject, Resources.Load<GameObject>("UserInterface/Prefab/giftitem"));
@@ -207,9 +207,9 @@ public class UIShop : UIBaseWindow, IWindowAnimation
 	public override void InitWindowData()  {
 		base.InitWindowData();
 
-		windowData.windowType = UIWindowType.PopUp;
-		windowData.windowShowMode = UIWindowShowMode.DoNothing;
-		windowData.windowColliderMode = UIWindowColliderMode.WithBg;
+		windowData.m_UIWindowType = UIWindowType.PopUp;
+		windowData.m_UIWindowShowMode = UIWindowShowMode.DoNothing;
+		windowData.m_UIWindowColliderMode = UIWindowColliderMode.WithBg;
 	}
 	
 	
@@ -349,7 +349,7 @@ public class UIShop : UIBaseWindow, IWindowAnimation
 			Debug.Log("PayStat--_money:" + money + "---diamondAmount:" + amount);
             if (currentType == 50005)
             {
-                var tmpPrDic = CsvDoubleKeyManager.CfgConfig.GetDataByType<FirstRechargeConfig>(amount);
+                var tmpPrDic = CsvDoubleKeyManager.Instance.GetDataByType<FirstRechargeConfig>(amount);
                 foreach (var v in tmpPrDic)
                 {
                     int tmpId = PlayerPrefs.GetInt(v.Value.privilegeItemId);

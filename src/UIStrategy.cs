@@ -28,9 +28,9 @@ public class UIStrategy : UIBaseWindow{
     {
         base.InitWindowData();
 
-        windowData.windowType = UIWindowType.PopUp;
-        windowData.windowShowMode = UIWindowShowMode.DoNothing;
-        windowData.windowColliderMode = UIWindowColliderMode.WithBg;
+        windowData.m_UIWindowType = UIWindowType.PopUp;
+        windowData.m_UIWindowShowMode = UIWindowShowMode.DoNothing;
+        windowData.m_UIWindowColliderMode = UIWindowColliderMode.WithBg;
     }
 
     public override void ShowWindow(object data = null)
