@@ -1,7 +1,8 @@
 // The host example: it plays Unity's part. It builds the scene (the UI root with UIManager) and the
 // prefabs the game loads, with just the children and components the scripts look up, then reads the
 // player's input from standard input, one command a line:
-//   click PATH        the click on the first shown object whose path ends with PATH
+//   click PATH[#N]    the click on the first (or Nth) shown object whose path ends with PATH;
+//                     PATH#N/CHILD for a child of it
 //   back              the Escape key for one frame
 //   open WINDOW [N]   UIManager.ShowWindow(WindowID_WINDOW) with N as the context
 //   show              each shown window and its active objects
@@ -50,7 +51,7 @@ public static class Host
 		switch (words[0])
 		{
 			case "click":
-				GameObject target = Find(s_Root, line.Trim().Substring(6));
+				GameObject target = Find(line.Trim().Substring(6));
 				if (target == null)
 				{
 					Console.WriteLine("nothing shown at " + line.Trim().Substring(6));
@@ -89,9 +90,13 @@ public static class Host
 		return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 	}
 
-	public static GameObject Find(GameObject root, string path)
+	// "PATH#N/REST": REST below the Nth shown object whose path ends with PATH.
+	public static GameObject Find(string path)
 	{
-		return root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(go => PathOf(go).EndsWith("/" + path));
+		string[] parts = (path + "#1").Split('#');
+		GameObject found = s_Root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Where(go => PathOf(go).EndsWith("/" + parts[0])).Skip(int.Parse(parts[1].Split('/')[0]) - 1).FirstOrDefault();
+		Transform rest = found == null || !parts[1].Contains('/') ? null : found.transform.Find(parts[1].Substring(parts[1].IndexOf('/') + 1));
+		return !parts[1].Contains('/') ? found : rest != null && rest.gameObject.activeInHierarchy ? rest.gameObject : null;
 	}
 
 	// Each shown window (the message box too) and, beneath it, its active objects with their label
