@@ -50,15 +50,11 @@ public static class CsvLoader
 /// </summary>
 public class StuffExchange
 {
-	private static StuffExchange instance;
+	private static StuffExchange instance = new StuffExchange();
 	private List<string[]> lines = CsvLoader.LoadLines("StuffExchange");
 
 	public static StuffExchange Instance()
 	{
-		if (instance == null)
-		{
-			instance = new StuffExchange();
-		}
 		return instance;
 	}
 
@@ -78,15 +74,11 @@ public class StuffExchange
 /// </summary>
 public class StaminaConfig
 {
-	private static StaminaConfig instance;
+	private static StaminaConfig instance = new StaminaConfig();
 	private List<string[]> lines = CsvLoader.LoadLines("StaminaConfig");
 
 	public static StaminaConfig Instance()
 	{
-		if (instance == null)
-		{
-			instance = new StaminaConfig();
-		}
 		return instance;
 	}
 

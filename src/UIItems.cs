@@ -10,7 +10,7 @@ public class UIItemLevel : MonoBehaviour
 }
 
 /// <summary>
-/// A selectable soldier in a list, locked until its unlock level is reached.
+/// A selectable soldier in a list, with its lock mark.
 /// </summary>
 public class AttackSelect : MonoBehaviour
 {
@@ -24,7 +24,6 @@ public class AttackSelect : MonoBehaviour
 		this.id = id;
 		this.icon.spriteName = icon;
 		Selected(id == def);
-		objlock.SetActive(LevelManager.Instance.GetNormalAcLevel() + 1 < unlockLevel);
 	}
 
 	public int GetId()

@@ -222,6 +222,7 @@ public class GameTests
 		Click("Start");
 		Click("BottomRight/MilitaryBtn");
 		Assert.Contains("第7关", Text("MessageBox(Clone)/text"));
+		Assert.False(Shown("MessageBox(Clone)/Btn2"));
 		Click("MessageBox(Clone)/Btn1");
 		Assert.False(Shown("MessageBox(Clone)"));
 		Click("BottomRight/BtnActivity");
@@ -536,7 +537,7 @@ public class GameTests
 		Prefs("50004=5");
 		item.UpdateFlag();
 		Assert.True(flag.activeSelf);
-		Prefs("60002=2");
+		Prefs("60002=2,50003=10,50004=10");
 		item.UpdateFlag();
 		Assert.False(flag.activeSelf);
 	}
@@ -561,8 +562,9 @@ public class GameTests
 		Assert.Equal(3, LevelManager.Instance.GetNormalAcLevel());
 		Assert.Equal(3, LevelManager.Instance.maxLevelID);
 		Assert.Equal(3, LevelManager.Instance.GetMaxLevel());
+		Prefs("3=1,5=1");
 		Assert.False(ConstantFun.CanUpgradeMilitary());
-		Prefs("3..6=1");
+		Prefs("6=1");
 		Assert.True(ConstantFun.CanUpgradeMilitary());
 	}
 
