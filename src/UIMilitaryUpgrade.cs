@@ -253,7 +253,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
                     UIManager.GetInstance().HideWindow(WindowID.WindowID_DiamondExchange);
                     // If diamonds run short, nothing is charged and the shop opens with the
                     // diamond id as context.
-                    if (needDiamond > currentDiamond)
+                    if ((int)needDiamond > currentDiamond)
                     {
                         ShowWindowData d = new ShowWindowData();
                         d.contextObj = id1;
@@ -480,8 +480,7 @@ public class UpgradeItem : AttackSelect
 		
 		int maxlevel =CsvDoubleKeyManager.Instance.GetDataByType<TemplateMilitary>(GetId()).Count ;//获取最大等级
 		int level = PlayerPrefs.GetInt(GetId()+"level", 1);
-		// Looks at the next level's row, capped at max; at max, level < maxlevel fails, so the
-		// ready mark stays hidden.
+		// Looks at the next level's row, capped at max; at max the ready mark stays hidden.
 		level+=1;
 		if(level>maxlevel)
 		{
@@ -495,7 +494,7 @@ public class UpgradeItem : AttackSelect
 		mObjEnergy.SetActive(false) ;
 		int lock_id = temp.UnlockLevel ;
 		objlock.SetActive(ToolSingleton<LevelManager>.GetInstance().GetNormalAcLevel() + 1 < lock_id) ;
-		if (level<maxlevel && ToolSingleton<LevelManager>.GetInstance().GetNormalAcLevel() + 1 >= lock_id)
+		if (PlayerPrefs.GetInt(GetId()+"level", 1)<maxlevel && ToolSingleton<LevelManager>.GetInstance().GetNormalAcLevel() + 1 >= lock_id)
 		{
 			int stuff2 = PlayerPrefs.GetInt("50001", 0);
 			int current = PlayerPrefs.GetInt(stuffID.ToString(), 0);

@@ -255,14 +255,14 @@ public class GameTests
 	[Fact]
 	public void Job08_SoldierUpgradeScreen()
 	{
-		Prefs("0..6=1,50002=10,50001=100");
+		Prefs("0..6=1,50002=10,50001=300,10010002level=2,50003=20");
 		Click("Start");
 		Click("BottomRight/MilitaryBtn");
 		Assert.False(Shown(WindowID.WindowID_Level));
 		AttackSelect[] items = Host.Find("MilitaryList").GetComponentsInChildren<AttackSelect>();
 		Assert.Equal(8, items.Length);
 		Assert.Equal(new[] { false, false, false, true, true, true, true, true }, items.Select(i => i.objlock.activeSelf));
-		Assert.Equal(new[] { true, false, false }, items.Take(3).Select(i => ((UpgradeItem)i).mObjEnergy.activeSelf));
+		Assert.Equal(new[] { true, true, false }, items.Take(3).Select(i => ((UpgradeItem)i).mObjEnergy.activeSelf));
 		Assert.True(items[0].selectObj.activeSelf);
 		Assert.Equal(new[] { "步兵", "lv-1", "步兵守卫城堡", "100", "10", "5", "+50", "+5", "+3", "10", "100", "10" },
 			new[] { "Center/name", "Center/level", "Center/description", "Center/life", "Center/attack", "Center/defense", "right_life/num",
@@ -326,24 +326,24 @@ public class GameTests
 	[Fact]
 	public void Job10_SoldierUpgradeShortOfMaterialAndGoldPaysWithDiamonds()
 	{
-		Prefs("0..6=1,50002=4,50001=50,50000=20");
+		Prefs("0..6=1,50002=4,50001=50,50000=11");
 		Click("Start");
 		Click("BottomRight/MilitaryBtn");
 		Click("upgradeBtn");
 		Assert.True(Shown(WindowID.WindowID_DiamondExchange));
 		Click("Center/Btns/LeftBtn");
 		Assert.False(Shown(WindowID.WindowID_DiamondExchange));
-		Assert.Equal(9, PlayerPrefs.GetInt("50000"));
+		Assert.Equal(0, PlayerPrefs.GetInt("50000"));
 		Assert.Equal(0, PlayerPrefs.GetInt("50002"));
 		Assert.Equal(0, PlayerPrefs.GetInt("50001"));
 		Assert.Equal(2, PlayerPrefs.GetInt("10010001level"));
-		Assert.Equal("9", Text("Diamond/count"));
+		Assert.Equal("0", Text("Diamond/count"));
 
-		// Level 3 costs 20 material and 300 gold: 60 diamonds, more than the 9 left.
+		// Level 3 costs 20 material and 300 gold: 60 diamonds, more than there are.
 		Click("upgradeBtn");
 		Assert.Equal("60", Text("Center/Diamond/count"));
 		Click("Center/Btns/LeftBtn");
-		Assert.Equal(9, PlayerPrefs.GetInt("50000"));
+		Assert.Equal(0, PlayerPrefs.GetInt("50000"));
 		Assert.Equal(2, PlayerPrefs.GetInt("10010001level"));
 		Assert.True(Shown(WindowID.WindowID_Shop));
 		Assert.Equal("钻石可购买炸弹和冰弹", Text("Center/explain"));
