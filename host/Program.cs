@@ -6,8 +6,8 @@
 //   back              the Escape key for one frame
 //   open WINDOW [N]   UIManager.ShowWindow(WindowID_WINDOW) with N as the context
 //   show              each shown window and its active objects
-// After each command it runs frames until the tweens have ended. It stops when the game quits or the
-// input ends. The player's state is PlayerPrefs.txt in the working directory.
+// After each command it runs a second of frames (30), longer than any tween. It stops when the game
+// quits or the input ends. The player's state is PlayerPrefs.txt in the working directory.
 using System;
 using System.Linq;
 using System.Text;

@@ -81,7 +81,7 @@ public class UIManager : MonoBehaviour
 		UIBaseWindow window = GetGameWindow(id);
 		if (window == null)
 		{
-			GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(WINDOW_PREFAB_PATH + id));
+			GameObject go = Instantiate(Resources.Load<GameObject>(WINDOW_PREFAB_PATH + id));
 			window = go.GetComponent<UIBaseWindow>();
 			go.transform.parent = GetTargetRoot(window.windowData.m_UIWindowType);
 			allWindows[id] = window;

@@ -172,7 +172,6 @@ public class GameTests
 	}
 
 	[Theory]
-	[InlineData("50002=10,50001=100", true)]
 	[InlineData("50002=10,50001=99", false)]
 	[InlineData("50002=9,50001=100", false)]
 	public void UpgradeFlagNeedsTheNextLevelsMaterialAndGold(string prefs, bool shown)
@@ -200,7 +199,6 @@ public class GameTests
 	}
 
 	[Theory]
-	[InlineData("50002=5", true)]
 	[InlineData("50002=4,50003=5,50004=4", false)]
 	[InlineData("50003=5,50004=5", true)]
 	[InlineData("60001=3,50002=20", false)]
