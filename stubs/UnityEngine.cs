@@ -193,9 +193,10 @@ namespace UnityEngine
 			return GetComponentsInChildren<T>().FirstOrDefault();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		// Active objects only, as Unity's default.
+		public T[] GetComponentsInChildren<T>()
 		{
-			return Tree().Where(go => includeInactive || go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<T>()).ToArray();
+			return Tree().Where(go => go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<T>()).ToArray();
 		}
 
 		public void SendMessage(string methodName)
@@ -252,9 +253,9 @@ namespace UnityEngine
 			return gameObject.GetComponentInChildren<T>();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
-			return gameObject.GetComponentsInChildren<T>(includeInactive);
+			return gameObject.GetComponentsInChildren<T>();
 		}
 	}
 
@@ -318,7 +319,6 @@ namespace UnityEngine
 	{
 		internal bool m_bAwoken;
 		internal bool m_bStarted;
-		public bool enabled = true;
 
 		// Unity calls its messages whether they are public or private, declared here or in a base class.
 		internal void Call(string methodName)
@@ -342,18 +342,17 @@ namespace UnityEngine
 		}
 	}
 
-	// The engine's frame: Start once, then Update, on every awake, enabled and active behaviour.
+	// The engine's frame: Start once, then Update, on every awake and active behaviour.
 	public static class PlayerLoop
 	{
 		internal static List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 
 		public static void RunFrame()
 		{
-			Time.frameCount++;
 			s_Behaviours.RemoveAll(b => !b);
 			foreach (MonoBehaviour behaviour in s_Behaviours.ToArray())
 			{
-				if (!behaviour || !behaviour.m_bAwoken || !behaviour.enabled || !behaviour.gameObject.activeInHierarchy)
+				if (!behaviour || !behaviour.m_bAwoken || !behaviour.gameObject.activeInHierarchy)
 				{
 					continue;
 				}
@@ -493,11 +492,9 @@ namespace UnityEngine
 	public class AudioSource : Component
 	{
 		public AudioClip clip;
-		public bool isPlaying;
 
 		public void Play()
 		{
-			isPlaying = clip != null;
 			Debug.Log("play " + clip.name);
 		}
 	}
@@ -561,6 +558,5 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime = 1f / 30f;
-		public static int frameCount;
 	}
 }
