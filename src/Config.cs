@@ -25,11 +25,10 @@ public static class CsvLoader
 	}
 
 	/// <summary>
-	/// The rows of T's table, each column set to the field of its header's name.
+	/// The rows of T's table (its lines, header first), each column set to the field of its header's name.
 	/// </summary>
-	public static List<T> LoadRows<T>() where T : new()
+	public static List<T> LoadRows<T>(List<string[]> lines) where T : new()
 	{
-		List<string[]> lines = LoadLines(typeof(T).Name);
 		List<T> rows = new List<T>();
 		for (int i = 1; i < lines.Count; i++)
 		{
@@ -102,7 +101,7 @@ public class CsvDoubleKeyManager
 		{
 			Dictionary<int, Dictionary<int, T>> table = new Dictionary<int, Dictionary<int, T>>();
 			List<string[]> lines = CsvLoader.LoadLines(typeof(T).Name);
-			List<T> rows = CsvLoader.LoadRows<T>();
+			List<T> rows = CsvLoader.LoadRows<T>(lines);
 			for (int i = 0; i < rows.Count; i++)
 			{
 				int key1 = int.Parse(lines[i + 1][0]);
@@ -143,7 +142,7 @@ public class CsvManager
 		{
 			Dictionary<int, T> table = new Dictionary<int, T>();
 			List<string[]> lines = CsvLoader.LoadLines(typeof(T).Name);
-			List<T> rows = CsvLoader.LoadRows<T>();
+			List<T> rows = CsvLoader.LoadRows<T>(lines);
 			for (int i = 0; i < rows.Count; i++)
 			{
 				table[int.Parse(lines[i + 1][0])] = rows[i];
