@@ -353,7 +353,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         int maxlevel = CsvDoubleKeyManager.Instance.GetDataByType<TemplateMilitary>(mSelectHero).Count;
         int level = PlayerPrefs.GetInt(mSelectHero.ToString() + "level", 1);
         TemplateMilitary temp = CsvDoubleKeyManager.Instance.GetData<TemplateMilitary>(mSelectHero, level);
-        int lock_id = temp.UnlockLevel;
+        int lock_id = CsvDoubleKeyManager.Instance.GetData<TemplateMilitary>(mSelectHero, level < maxlevel ? level + 1 : level).UnlockLevel;
         // Upgrading is allowed only below max level and when the player's normal level + 1 reaches
         // the next row's UnlockLevel.
         mUpgradeBtn.SetActive(level < maxlevel && !(ToolSingleton<LevelManager>.GetInstance().GetNormalAcLevel() + 1 < lock_id));

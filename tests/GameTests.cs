@@ -283,8 +283,11 @@ public class GameTests
 		Click("Center/close");
 		Assert.True(Shown(WindowID.WindowID_Level));
 		Assert.False(Shown(WindowID.WindowID_MilitaryUpgrade));
+		Prefs("10010003level=2");
 		Host.Run("open MilitaryUpgrade 10010003");
 		Assert.Equal("骑兵", Text("Center/name"));
+		// Its level 3 needs level 10: the upgrade button follows the next level's unlock.
+		Assert.False(Shown("upgradeBtn"));
 		Host.Run("back");
 		Assert.True(Shown(WindowID.WindowID_Level));
 		Assert.False(Shown(WindowID.WindowID_MilitaryUpgrade));
