@@ -6,8 +6,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of shared/jobs.md, through the host's scene and UIManager as the game joins them,
-// then the rules those jobs rest on.
+// One test for each thing the game does, through the host's scene and UIManager as the game joins
+// them, then the rules those rest on.
 public class GameTests
 {
 	public GameTests()
@@ -83,7 +83,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job01_StartShowsTheMainMenuAndBackQuits()
+	public void StartShowsTheMainMenuAndBackQuits()
 	{
 		Assert.True(Shown("Start"));
 		Assert.True(Shown("bottomRight/kefu"));
@@ -94,7 +94,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job02_MainMenuStartShowsTheLevelSelectAndFillsStaminaOnlyBeforeTheFirstClear()
+	public void MainMenuStartShowsTheLevelSelectAndFillsStaminaOnlyBeforeTheFirstClear()
 	{
 		Click("Start");
 		Assert.True(Shown(WindowID.WindowID_Level) && Shown(WindowID.WindowID_TopBar));
@@ -109,14 +109,14 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job03_ServiceButtonOpensTheServiceWindow()
+	public void ServiceButtonOpensTheServiceWindow()
 	{
 		Click("bottomRight/kefu");
 		Assert.True(Shown(WindowID.WindowID_Service));
 	}
 
 	[Fact]
-	public void Job04_LevelSelectShowsTheProgressOfTheNormalMode()
+	public void LevelSelectShowsTheProgressOfTheNormalMode()
 	{
 		Prefs("0=3,1=2,2=1,2000=2,FirstRecharge=2,VIP=1");
 		Click("Start");
@@ -130,7 +130,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job04_ActivityGuidanceAtLevel10AndTheButtonsOfANewPlayer()
+	public void ActivityGuidanceAtLevel10AndTheButtonsOfANewPlayer()
 	{
 		List<object[]> guidance = Events(EventTypes.ShowGameResult);
 		Prefs("0..9=1,FirstRecharge=1");
@@ -146,7 +146,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job05_ModeButtonSwapsNormalAndHard()
+	public void ModeButtonSwapsNormalAndHard()
 	{
 		Prefs("0=3,1=2,2000=1");
 		Click("Start");
@@ -160,7 +160,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job06_HintFlags()
+	public void HintFlags()
 	{
 		Click("Start");
 		Assert.False(Shown("MilitaryBtn/flag") || Shown("Achievements/flag") || Shown("BtnStudy/flag"));
@@ -210,7 +210,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job07_LevelSelectButtons()
+	public void LevelSelectButtons()
 	{
 		Click("Start");
 		Host.Run("back");
@@ -251,7 +251,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job08_SoldierUpgradeScreen()
+	public void SoldierUpgradeScreen()
 	{
 		Prefs("0..6=1,50002=10,50001=300,10010002level=2,50003=20");
 		Click("Start");
@@ -294,7 +294,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job09_SoldierUpgradeWithEnoughMaterialAndGold()
+	public void SoldierUpgradeWithEnoughMaterialAndGold()
 	{
 		List<object[]> gold = Events(EventTypes.GoldUpdate);
 		List<object[]> succeed = Events(EventTypes.MilitaryUpgradeSucceed);
@@ -325,7 +325,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job10_SoldierUpgradeShortOfMaterialAndGoldPaysWithDiamonds()
+	public void SoldierUpgradeShortOfMaterialAndGoldPaysWithDiamonds()
 	{
 		Prefs("0..6=1,50002=4,50001=50,50000=11");
 		Click("Start");
@@ -380,7 +380,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job11_ShopTabsAndItems()
+	public void ShopTabsAndItems()
 	{
 		Prefs("40000=7");
 		Click("Start");
@@ -416,7 +416,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job12_ShopPaysWithDiamonds()
+	public void ShopPaysWithDiamonds()
 	{
 		List<object[]> change = Events(EventTypes.DiamondChange);
 		Prefs("50000=100");
@@ -441,7 +441,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job13_ShopPaysWithMoneyOnlyWhenThePaymentSucceeds()
+	public void ShopPaysWithMoneyOnlyWhenThePaymentSucceeds()
 	{
 		List<object[]> change = Events(EventTypes.DiamondChange);
 		Host.Run("open Shop 50000");
@@ -471,7 +471,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job14_StrategyPopupSlidesInWithItsSprites()
+	public void StrategyPopupSlidesInWithItsSprites()
 	{
 		Host.Run("open Strategy 2");
 		Assert.Equal("strategy_03", Sprite("text"));
@@ -483,7 +483,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job15_LoadingWindowOpensWithNoNeedBack()
+	public void LoadingWindowOpensWithNoNeedBack()
 	{
 		Host.Run("open Loading");
 		Assert.True(Shown(WindowID.WindowID_Loading));
@@ -491,7 +491,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job16_ExchangeButtonTradesMaterialForGold()
+	public void ExchangeButtonTradesMaterialForGold()
 	{
 		List<object[]> gold = Events(EventTypes.GoldUpdate);
 		GameObject go = new GameObject("ExchangeBtn");
@@ -516,7 +516,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job17_StudyItemFlagsALearnableNextLevel()
+	public void StudyItemFlagsALearnableNextLevel()
 	{
 		GameObject go = new GameObject("StudyItem");
 		StudyItem item = go.AddComponent<StudyItem>();
@@ -544,7 +544,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Job18_TypeItemKeepsItsIdAndSelection()
+	public void TypeItemKeepsItsIdAndSelection()
 	{
 		GameObject go = new GameObject("TypeItem");
 		TypeItem item = go.AddComponent<TypeItem>();
