@@ -17,7 +17,7 @@ public class ExchangeBtn : MonoBehaviour
 	public void Init(string itemcount,int itemprice,string icon) 
 	{
 		_itemPrice = itemprice;
-		_icon.spriteName = StuffExchange.Instance().Get(int.Parse(icon) - 50001, "icon");;
+		_icon.spriteName = StuffExchange.Instance().Get(int.Parse(icon) - 50001, "icon");
 		_itemCount.text = itemcount;
 		_itemName = icon;
 	}

@@ -22,12 +22,6 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
     private UISprite[] Stuffs;
     private UILabel[] Count;
 
-
-
-    public UIDiamondExchange()
-    {
-    }
-
     public override void InitWindowOnAwake()
     {
         base.InitWindowOnAwake();
@@ -123,25 +117,23 @@ public class UIDiamondExchange : UIBaseWindow , IWindowAnimation
     {
         NGUITools.SetActive(this.gameObject, true);
         bIsAniming = true;
-        EnterAnimation(new EventDelegate.Callback(() =>
+        EnterAnimation(() =>
         {
             bIsAniming = false;
-        }));
+        });
     }
     public override void HideWindow(Action hideCallback)
     {
-        // The callback is captured so it runs only after the reverse tween ends and the window is
-        // hidden.
-        Action saveCallback = hideCallback;
+        // The callback runs only after the reverse tween ends and the window is hidden.
         bIsAniming = true;
-        QuitAnimation(new EventDelegate.Callback(() =>
+        QuitAnimation(() =>
         {
             bIsAniming = false;
             NGUITools.SetActive(this.gameObject, false);
 
-            if (saveCallback != null)
-                saveCallback();
-        }));
+            if (hideCallback != null)
+                hideCallback();
+        });
     }
 
     /// <summary>

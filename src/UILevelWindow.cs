@@ -232,7 +232,7 @@ public class UILevelWindow: UIBaseWindow
 
 		}
 		// Scrolls to the unlocked fraction, e.g. maxLevelID 30 of 120 items gives 0.25.
-		scrollBar.scrollValue = (float)LevelManager.Instance.maxLevelID / (float)itemLevel.Length;
+		scrollBar.scrollValue = (float)LevelManager.Instance.maxLevelID / itemLevel.Length;
 		count.text = starCount.ToString();
 		// 更新最佳通关旗帜
 		for (int i = 0; i < bestPassFlag.Length; i++)

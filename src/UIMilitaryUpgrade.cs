@@ -42,10 +42,6 @@ public class UIMilitaryUpgrade : UIBaseWindow
     private GameObject mCloseBtn;
 	private GameObject btnGoto;
 
-	public UIMilitaryUpgrade ()
-	{
-	}
-
 	public override void InitWindowOnAwake ()
 	{
 		base.InitWindowOnAwake ();
@@ -221,7 +217,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         if (stuffHave < needStuff)
         {
             int tmp = needStuff - stuffHave;
-            together = (float)tmp / (float)needStuff;
+            together = (float)tmp / needStuff;
             count.Add(tmp);
             countIcon.Add(ConstantFun.GetItemIcon(id));
         }
@@ -230,7 +226,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         if (C_gold < Goldunit)
         {
             int tmp = Goldunit - C_gold;
-            together += (float)tmp / (float)Goldunit;
+            together += (float)tmp / Goldunit;
             count.Add(tmp);
             countIcon.Add(ConstantFun.GetItemIcon(50001));
         }
@@ -396,7 +392,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
 		mStuffCount1.SetCount(count4);
         int count2 = PlayerPrefs.GetInt("50003", 0);
         mStuffCount2.SetCount(count2);
-        int count3 = PlayerPrefs.GetInt("50004", 0); ;
+        int count3 = PlayerPrefs.GetInt("50004", 0);
         mStuffCount3.SetCount(count3);
         for (int i = 10010001; i <= 10010008; i++)
         {                                                 
@@ -460,10 +456,6 @@ public class UpgradeItem : AttackSelect
 	public UISprite militaryIcon;
 	public GameObject mObjEnergy;
 	private int stuff_id ;
-
-	public UpgradeItem ()
-	{
-	}
 
 	public void Init(int id,int def, string icon , bool iscost, int unlockLevel, int stuffID)
 	{
