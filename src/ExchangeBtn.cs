@@ -42,9 +42,9 @@ public class ExchangeBtn : MonoBehaviour
 		// Material is taken before gold is added; both write straight to PlayerPrefs.
 		count -= int.Parse(_itemCount.text);
         PlayerPrefs.SetInt(_itemName, count);
-        int count2 = PlayerPrefs.GetInt("50001", 0);
-        count2 += _itemPrice;
-        PlayerPrefs.SetInt("50001", count2);
+        int gold = PlayerPrefs.GetInt("50001", 0);
+        gold += _itemPrice;
+        PlayerPrefs.SetInt("50001", gold);
 
         NotifyManager.RaiseEvent(EventTypes.GoldUpdate);
 	}

@@ -358,14 +358,14 @@ public class UILevelWindow: UIBaseWindow
 	private bool IsShowStudyFlag()
 	{
 		var allData = CsvDoubleKeyManager.Instance.GetCsv<EffectProp>();
-		var enumorator = allData.GetEnumerator ();
-		while (enumorator.MoveNext()) {
-			int lv = PlayerPrefs.GetInt (enumorator.Current.Key.ToString(), 1);
-			int maxLv = CsvDoubleKeyManager.Instance.GetDataByType<EffectProp> (enumorator.Current.Key).Count;
+		var enumerator = allData.GetEnumerator ();
+		while (enumerator.MoveNext()) {
+			int lv = PlayerPrefs.GetInt (enumerator.Current.Key.ToString(), 1);
+			int maxLv = CsvDoubleKeyManager.Instance.GetDataByType<EffectProp> (enumerator.Current.Key).Count;
 			if (lv >= maxLv) continue;
 			float ratio = 0f;
-			EffectProp bigNum = CsvDoubleKeyManager.Instance.GetData<EffectProp> (enumorator.Current.Key, lv);
-			string[] conds = bigNum.bylearned.Split (';');
+			EffectProp prop = CsvDoubleKeyManager.Instance.GetData<EffectProp> (enumerator.Current.Key, lv);
+			string[] conds = prop.bylearned.Split (';');
 			// bylearned holds "key;need" pairs, so an even number of fields is expected.
 			for ( int num = 0,maxNum = conds.Length; num < maxNum; num += 2) {
 				int need = int.Parse (conds [num + 1]);

@@ -13,7 +13,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
 
 
 	private UIGrid mUIgrid;
-    private SkeletonAnimation mAttack;
+    private SkeletonAnimation mHeroAnimation;
     private List<GameObject> mUpgradeItems;
 
     private GameObject mUpgradeBtn;
@@ -26,7 +26,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
     private UILabel mHeroName;
     private UILabel mDescript;
     private UpdateNum mLife;
-    private UpdateNum mAttack1;
+    private UpdateNum mAttack;
     private UpdateNum mDefend;
     private UILabel mLifeUpdate;
     private UILabel mAttackUpdate;
@@ -56,7 +56,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         mUpgradeObj = ToolSingleton<Core.Asset.AssetPrefabFactory>.GetInstance ().GetAsset("Military/Prefab/Upgrade");
 		// The animation prefab is parented to this window so it is shown and hidden with it.
 		mUpgradeObj.transform.parent = transform;//英雄升级动画资源
-		mAttack =  GameUtility.FindDeepChild<SkeletonAnimation>(mUpgradeObj, "SkeletonAnimation");//英雄动画
+		mHeroAnimation =  GameUtility.FindDeepChild<SkeletonAnimation>(mUpgradeObj, "SkeletonAnimation");//英雄动画
         mMilitaryEffect = GameUtility.FindDeepChild(mUpgradeObj, "luoxuan01").gameObject;//英雄升级光效
         mUpgradeObj.SetActive(false);
         mMilitaryEffect.SetActive(false);
@@ -69,7 +69,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         mDescript = GameUtility.FindDeepChild<UILabel>(this.gameObject, "Center/description");//英雄简介
         mDescript.text = string.Empty;
 		mLife = GameUtility.FindDeepChild<UpdateNum>(this.gameObject, "Center/life");//生命值
-        mAttack1 = GameUtility.FindDeepChild<UpdateNum>(this.gameObject, "Center/attack");//攻击力
+        mAttack = GameUtility.FindDeepChild<UpdateNum>(this.gameObject, "Center/attack");//攻击力
         mDefend = GameUtility.FindDeepChild<UpdateNum>(this.gameObject, "Center/defense");//防御力
 
         mLifeUpdate = GameUtility.FindDeepChild<UILabel>(this.gameObject, "Center/right_life/num");//生命值增幅
@@ -123,7 +123,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         };
         UIEventListener.Get(mAttackMove).onClick = (go) =>
         {
-            mAttack.state = "move";
+            mHeroAnimation.state = "move";
         };
 		UIEventListener.Get(btnGoto).onClick = (go)=>{
 			UIManager.GetInstance().ShowWindow(WindowID.WindowID_Activity);
@@ -174,11 +174,11 @@ public class UIMilitaryUpgrade : UIBaseWindow
 
         mUpgradeObj.SetActive(true);
         // Needs mHeroAnimations to follow the same id order, e.g. 10010003 uses index 2.
-        mAttack.skeletonDataAsset = UIManager.GetInstance().mHeroAnimations[msg - 10010001];
+        mHeroAnimation.skeletonDataAsset = UIManager.GetInstance().mHeroAnimations[msg - 10010001];
 
-        mAttack.state = "attack";
-        mAttack.loop = true;
-        mAttack.Reset();
+        mHeroAnimation.state = "attack";
+        mHeroAnimation.loop = true;
+        mHeroAnimation.Reset();
     }
 
     /// <summary>
@@ -296,7 +296,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
     public override void ShowWindow(object context = null)
     {
         base.ShowWindow(context);
-        mAttack.gameObject.layer = LayerMask.NameToLayer(Layers.Military.ToString ());
+        mHeroAnimation.gameObject.layer = LayerMask.NameToLayer(Layers.Military.ToString ());
 		foreach (Transform trans in  mMilitaryEffect.transform)
 		{
 			trans.gameObject.layer = LayerMask.NameToLayer(Layers.Military.ToString ());
@@ -323,24 +323,24 @@ public class UIMilitaryUpgrade : UIBaseWindow
     {
 		Transform root = UIManager.GetInstance().GetTargetRoot(UIWindowType.PopUp);
 
-		bool value =true;
+		bool noPopupShown =true;
 		for (int i = 0 ,imax = root.childCount; i<imax ; i++)
 		{
 			Transform next = root.GetChild ( i );
 			if(next.gameObject.activeSelf)
 			{
-				value = false;
+				noPopupShown = false;
 				break;
 			}
 		}
 
-		if (value && mAttack.gameObject.layer != LayerMask.NameToLayer(Layers.Military.ToString ()))
+		if (noPopupShown && mHeroAnimation.gameObject.layer != LayerMask.NameToLayer(Layers.Military.ToString ()))
         {
-			mAttack.gameObject.layer = LayerMask.NameToLayer(Layers.Military.ToString ());
+			mHeroAnimation.gameObject.layer = LayerMask.NameToLayer(Layers.Military.ToString ());
         }
-        else if (!value && mAttack.gameObject.layer != LayerMask.NameToLayer(Layers.UI.ToString()))
+        else if (!noPopupShown && mHeroAnimation.gameObject.layer != LayerMask.NameToLayer(Layers.UI.ToString()))
         {
-            mAttack.gameObject.layer =LayerMask.NameToLayer(Layers.UI.ToString());
+            mHeroAnimation.gameObject.layer =LayerMask.NameToLayer(Layers.UI.ToString());
         }
     }
 
@@ -357,7 +357,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
         mHeroName.text = temp.Name;
         mDescript.text = temp.Descript;
         mLife.SetCount(temp.Life);
-        mAttack1.SetCount(temp.Attack);
+        mAttack.SetCount(temp.Attack);
         mDefend.SetCount(temp.Defend);
         // At max level there is no next row, so gain and cost labels are cleared, not read.
         if (level < maxlevel)
@@ -365,10 +365,10 @@ public class UIMilitaryUpgrade : UIBaseWindow
             TemplateMilitary temp2 = CsvDoubleKeyManager.Instance.GetData<TemplateMilitary>(mSelectHero, level + 1);
             int lifeUpdate = temp2.Life - temp.Life;
             mLifeUpdate.text = "+" + lifeUpdate.ToString();
-            int Attackupdatel = temp2.Attack - temp.Attack;
-            mAttackUpdate.text = "+" + Attackupdatel.ToString();
-            int Defendupdate = temp2.Defend - temp.Defend;
-            mDefendUpdate.text = "+" + Defendupdate.ToString();
+            int attackUpdate = temp2.Attack - temp.Attack;
+            mAttackUpdate.text = "+" + attackUpdate.ToString();
+            int defendUpdate = temp2.Defend - temp.Defend;
+            mDefendUpdate.text = "+" + defendUpdate.ToString();
             int stuffID = temp2.StuffID;
             mStuffIcon.spriteName = StuffExchange.Instance().Get(stuffID - 50001, "icon");
             mStuffLabel.text = temp2.StuffUpgrade.ToString();
@@ -388,12 +388,9 @@ public class UIMilitaryUpgrade : UIBaseWindow
 
     public void UpdateAllStuffCount()
     {
-		int count4 = PlayerPrefs.GetInt("50002", 0);
-		mStuffCount1.SetCount(count4);
-        int count2 = PlayerPrefs.GetInt("50003", 0);
-        mStuffCount2.SetCount(count2);
-        int count3 = PlayerPrefs.GetInt("50004", 0);
-        mStuffCount3.SetCount(count3);
+		mStuffCount1.SetCount(PlayerPrefs.GetInt("50002", 0));
+        mStuffCount2.SetCount(PlayerPrefs.GetInt("50003", 0));
+        mStuffCount3.SetCount(PlayerPrefs.GetInt("50004", 0));
         for (int i = 10010001; i <= 10010008; i++)
         {                                                 
 			UpgradeItem item = mUpgradeItems[i - 10010001].GetComponent<UpgradeItem> ();
@@ -412,7 +409,7 @@ public class UIMilitaryUpgrade : UIBaseWindow
 
         // Level is read again, not passed in, so it always adds one to the stored value.
         int level = PlayerPrefs.GetInt(mSelectHero.ToString()+"level",1);
-        mAttack.state = "win";
+        mHeroAnimation.state = "win";
         level += 1;
         PlayerPrefs.SetInt(mSelectHero.ToString()+"level", level );
 

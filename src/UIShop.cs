@@ -352,8 +352,8 @@ public class UIShop : UIBaseWindow, IWindowAnimation
                 var tmpPrDic = CsvDoubleKeyManager.Instance.GetDataByType<FirstRechargeConfig>(amount);
                 foreach (var v in tmpPrDic)
                 {
-                    int tmpId = PlayerPrefs.GetInt(v.Value.privilegeItemId);
-                    PlayerPrefs.SetInt(v.Value.privilegeItemId, tmpId + v.Value.number);
+                    int itemCount = PlayerPrefs.GetInt(v.Value.privilegeItemId);
+                    PlayerPrefs.SetInt(v.Value.privilegeItemId, itemCount + v.Value.number);
                     if (ConstantFun.IsMissile(int.Parse(v.Value.privilegeItemId)) && ToolSingleton<ManagerGameState>.Instance.ActiveState == GameState.GS_Game_Play)
                     {
                         UIGame tmpWindow = (UIGame)UIManager.GetInstance().GetGameWindow(WindowID.WindowID_Game);
